@@ -60,6 +60,7 @@ public class MainMenu_handler : MonoBehaviour
         rate_to_unlock.SetActive(false);
         // Requested early so the interstitial may be ready by the time Play is pressed.
         AdmobManager.instance.RequestInterstitial(false);
+        Load_next_Scene();
     }
 
     void Start_panel_off()

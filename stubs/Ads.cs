@@ -43,7 +43,7 @@ public class AdmobManager : MonoBehaviour
 
     public void RequestBanner(GoogleMobileAds.Api.AdSize size, GoogleMobileAds.Api.AdPosition position)
     {
-        Debug.Log("Ad: " + size.name + " banner shown at " + position);
+        Debug.Log("Ad: " + size.name + " shown at " + position);
     }
 
     public void HideBannerAd()

@@ -26,6 +26,13 @@ namespace UnityEngine
         public static readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> lastKeys = new HashSet<KeyCode>();
 
+        /// <summary>Lets go of every key, so that the next press is down again.</summary>
+        public static void ReleaseKeys()
+        {
+            Keys.Clear();
+            lastKeys.Clear();
+        }
+
         /// <summary>The fingers on the screen now.</summary>
         public static readonly List<Touch> Touches = new List<Touch>();
 
@@ -318,6 +325,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             Engine.Unload();
+            Engine.Quitted = false;
             Engine.SceneName = sceneName;
             Engine.loading = true;
             try
