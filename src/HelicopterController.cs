@@ -88,6 +88,12 @@ public class HelicopterController : MonoBehaviour {
         OutOfBoundry = false;
     }
 
+    void OnDestroy()
+    {
+        // A replaced helicopter stops listening, so the keys reach the one that took its place.
+        canvas_handler.instance.KeyPressed -= OnKeyPressed;
+    }
+
     void Update()
     {
     }

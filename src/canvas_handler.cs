@@ -172,7 +172,7 @@ public class canvas_handler : MonoBehaviour
         Locking();
         MainMenuPanel.SetActive(false);
         VehicleSelectionPanel.SetActive(true);
-        TotalCashIncarSelection.text = PlayerPrefs.GetInt("DriftCount", 1).ToString() + " $";
+        TotalCashIncarSelection.text = PlayerPrefs.GetInt("DriftCount", 100).ToString() + " $";
         IAS_Manager.Instance.ResetMainBanners();
     }
 
@@ -1151,9 +1151,9 @@ public class canvas_handler : MonoBehaviour
     public void CashAfterVideoAd()
     {
         // A rewarded video adds 500 to the cash balance.
-        PlayerPrefs.SetInt("DriftCount", PlayerPrefs.GetInt("DriftCount", 1) + 500);
-        TotalCashIncarSelection.text = PlayerPrefs.GetInt("DriftCount", 1).ToString() + " $";
-        TotalCash.text = PlayerPrefs.GetInt("DriftCount", 1).ToString() + " $";
+        PlayerPrefs.SetInt("DriftCount", PlayerPrefs.GetInt("DriftCount", 100) + 500);
+        TotalCashIncarSelection.text = PlayerPrefs.GetInt("DriftCount", 100).ToString() + " $";
+        TotalCash.text = PlayerPrefs.GetInt("DriftCount", 100).ToString() + " $";
         VideoAdStatus(false);
     }
 

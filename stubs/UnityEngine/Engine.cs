@@ -221,6 +221,8 @@ namespace UnityEngine
             if (obj is GameObject root)
             {
                 if (root.activeInHierarchy) Deactivate(root);
+                foreach (var go in root.Tree().ToList())
+                    foreach (var mb in Scripts(go).Where(m => m.awoken)) Send(mb, "OnDestroy");
                 root.t.parentField?.children.Remove(root.t);
                 foreach (var go in root.Tree().ToList())
                 {
