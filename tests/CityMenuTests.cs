@@ -59,7 +59,7 @@ public class CityMenuTests
         Assert.True(Ui.GamePlay.activeSelf && Ui.MissionsBtn.activeSelf && Ui.LightOn.activeSelf && Controller.Blinker.activeSelf);
         Assert.True(Ui.M_Assign_obj.All(m => m.activeSelf));
 
-        Play.Do("click GoToGarage\nclick Play 0\nwait 3.1");
+        Play.Do("press Space 0.2\npress W 1\nclick GoToGarage\nclick Play 0\nwait 3.1");
         Assert.Single(Engine.Objects, g => g.name.StartsWith("Helicopter"));
         Play.Do("press Space 0.2\npress W 2\npress E 1");
         Assert.InRange(Heli.transform.rotation.eulerAngles.y, 5f, 180f);
