@@ -242,15 +242,7 @@ namespace UnityEngine
 
         internal static void Unload()
         {
-            foreach (var go in objects.Where(g => g.t.parentField == null && g.activeInHierarchy).ToList()) Deactivate(go);
-            foreach (var go in objects)
-            {
-                go.destroyed = true;
-                foreach (var c in go.components) c.destroyed = true;
-            }
-            objects.Clear();
-            timers.Clear();
-            coroutines.Clear();
+            foreach (var go in objects.Where(g => g.t.parentField == null).ToList()) DestroyNow(go);
             destroyQueue.Clear();
             pendingLoad = null;
         }
