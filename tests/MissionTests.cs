@@ -60,6 +60,17 @@ public class MissionTests
     }
 
     [Fact]
+    public void A_combat_mission_after_a_completed_chase_does_not_fail_on_the_chase_distance()
+    {
+        Fly();
+        StartMission(2);
+        Play.Do("enter EndPoint\nwait 2.1\nclick Continue\nwait 1");
+        StartMission(10);
+        Assert.False(Ui.M_failed_Panel.activeSelf);
+        Assert.True(Ui.FireBtn.activeSelf && Ui.HealthCounter.activeSelf);
+    }
+
+    [Fact]
     public void Combat_missiles_fly_only_airborne_and_the_damaged_enemy_falls()
     {
         Fly();
