@@ -117,6 +117,17 @@ public class MissionTests
     }
 
     [Fact]
+    public void A_rope_started_soon_after_another_hangs_its_own_15_seconds()
+    {
+        Fly();
+        StartMission(6);
+        Play.Do("enter EndPoint\nwait 2.1\nclick Continue");
+        StartMission(7);
+        Play.Do("wait 6");
+        Assert.Equal(90f, Play.Find("Rope(Clone)").transform.localRotation.eulerAngles.x, 1);
+    }
+
+    [Fact]
     public void Fire_mission_shows_the_water_and_sprays_it()
     {
         Fly();
