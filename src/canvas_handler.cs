@@ -473,6 +473,7 @@ public class canvas_handler : MonoBehaviour
     void StartTimer()
     {
         fill_Image.fillAmount = 1;
+        FillImgIcon.fillAmount = 1;
         count = 120;
         InvokeRepeating("Timer_Start", 1, 1);
     }

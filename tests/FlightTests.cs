@@ -63,4 +63,13 @@ public class FlightTests
         Assert.True(Ui.GamePlay.activeSelf);
         Assert.InRange(Ui.fill_Image.fillAmount, 0.98f, 0.99f);
     }
+
+    [Fact]
+    public void A_new_flight_refills_the_fuel_icon_with_the_bar()
+    {
+        Fly();
+        Play.Do("wait 10\nclick Home\nclick GoToGarage\nclick Play 0\nwait 3.1");
+        Assert.Equal(1f, Ui.fill_Image.fillAmount);
+        Assert.Equal(1f, Ui.FillImgIcon.fillAmount);
+    }
 }
