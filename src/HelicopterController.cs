@@ -486,7 +486,7 @@ public class HelicopterController : MonoBehaviour {
 
         if (EnableControls)
         {
-            if (Input.GetAxis("Vertical") == 0 || (ControlPanel.speedUpkey == false && ControlPanel.speedDownkey == false))
+            if (Input.GetAxis("Vertical") == 0 && (ControlPanel.speedUpkey == false && ControlPanel.speedDownkey == false))
             {
                 if (_takeOff)
                 {

@@ -23,8 +23,8 @@ public class FlightTests
         Assert.True(heli.position.x > 1);
         Assert.InRange(heli.rotation.eulerAngles.y, 5f, 180f);
 
-        Play.Do("click SpeedDownClick true\nwait 1\nclick SpeedDownClick false");
-        Assert.True(heli.position.y < y);
+        Play.Do("click SpeedDownClick true\nwait 2\nclick SpeedDownClick false");
+        Assert.True(heli.position.y < y && Controller.EngineForce < 1300);
         y = heli.position.y;
         Play.Do("click SpeedUpClick true\nwait 1\nclick SpeedUpClick false");
         Assert.True(heli.position.y > y);
