@@ -23,9 +23,13 @@ public class LimitRenderDistance : MonoBehaviour
             float[] RenderData = new float[32];
             for (int i = 0; i < RenderLimitData.Count; i++)
             {
-                // Layer names are resolved at runtime, so each LayerName must match a layer
-                // defined in the project's layer settings.
-                RenderData[LayerMask.NameToLayer(RenderLimitData[i].LayerName)] = RenderLimitData[i].RenderDistance;
+                // Layer names are resolved at runtime; a LayerName that matches no layer in the
+                // project's layer settings is skipped.
+                int layer = LayerMask.NameToLayer(RenderLimitData[i].LayerName);
+                if (layer >= 0)
+                {
+                    RenderData[layer] = RenderLimitData[i].RenderDistance;
+                }
             }
 
             SelfCamera.layerCullDistances = RenderData;

@@ -139,6 +139,14 @@ public class WorldTests
         Open();
         Assert.Equal(300f, Camera.main.layerCullDistances[LayerMask.NameToLayer("Water")]);
         Assert.Equal(0f, Camera.main.layerCullDistances[0]);
+        var camera = new GameObject("Camera2");
+        camera.SetActive(false);
+        camera.AddComponent<Camera>();
+        var limit = camera.AddComponent<LimitRenderDistance>();
+        limit.RenderLimitData.Add(new LayerRenderLimitData { LayerName = "Watr" });
+        limit.RenderLimitData.Add(new LayerRenderLimitData { LayerName = "Water" });
+        camera.SetActive(true);
+        Assert.Equal(200f, camera.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer("Water")]);
         var writer = new System.IO.StringWriter();
         System.Console.SetOut(writer);
         new GameObject("NoCamera").AddComponent<LimitRenderDistance>();
